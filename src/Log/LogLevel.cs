@@ -1,0 +1,9 @@
+namespace Torritix.Services.PHome.Log
+{
+    public enum LogLevel
+    {
+        DEBUG,
+        INFO,
+        ERROR
+    }
+}

@@ -1,0 +1,11 @@
+namespace Torritix.Services.PHome.SharedLibrary
+{
+    public enum DeviceType
+    {
+        UNKNOWN,
+        NETWORKINGSWITCH,
+        EQUALLOGIC,
+        EQUALLOGIC_PA,
+        NASAPPLIANCE
+    }
+}

@@ -1,0 +1,8 @@
+namespace Torritix.Services.PHome.SharedLibrary
+{
+    public enum IdentityType
+    {
+        WARRANTY,
+        WINDOWS_OS_NEW
+    }
+}
