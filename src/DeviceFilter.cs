@@ -349,9 +349,16 @@ namespace Torritix.Services.Ph.Ome.DeviceFiltering
         private static void FiltersChanged(object sender, FileSystemEventArgs e)
         {
             ourLogger.LogEvent(typeof(DeviceFilter).Name, LogLevel.INFO, "Policy file changed, reloading policies...");
-            // Runs on a watcher thread. An exception here, such as the file still locked by the
-            // writer, is not caught in this method.
-            Instance.LoadDeviceFilters();
+            // Runs on a watcher thread, where an uncaught exception ends the process. When the file
+            // is deleted, locked or malformed, the rules loaded before stay in use.
+            try
+            {
+                Instance.LoadDeviceFilters();
+            }
+            catch (Exception ex)
+            {
+                ourLogger.LogEvent(typeof(DeviceFilter).Name, LogLevel.ERROR, "Error while reloading policies : " + ex.Message);
+            }
         }
 
         private string GetSupportedDeviceModelForAsset(string OSName, string model, bool isIDrac, DeviceType assetDeviceType)
@@ -459,10 +466,10 @@ namespace Torritix.Services.Ph.Ome.DeviceFiltering
             XmlSerializer serializer = new XmlSerializer(typeof(List<SysIdGenMapper>));
             // FileShare.None locks the file while it is read. This mapping file is read only once
             // and is not watched for changes.
-            Stream readStream = new FileStream(OEMDevicesXmlPath, FileMode.Open, FileAccess.Read, FileShare.None);
-
-            sysIdGenMapper = (List<SysIdGenMapper>)serializer.Deserialize(readStream);
-            readStream.Close();
+            using (Stream readStream = new FileStream(OEMDevicesXmlPath, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                sysIdGenMapper = (List<SysIdGenMapper>)serializer.Deserialize(readStream);
+            }
         }
     }
 }
