@@ -448,11 +448,11 @@ namespace Torritix.Services.Ph.Ome.DeviceFiltering
             // The cast requires the argument to be a List<DeviceGroup>; any other IList
             // implementation throws.
             List<DeviceGroup> list = (List<DeviceGroup>)deviceGroups;
-            DeviceGroup colledcuteBox = list.Find(item => item.Id == (int)IdentityType.WARRANTY);
+            DeviceGroup warrantyGroup = list.Find(item => item.Id == (int)IdentityType.WARRANTY);
             DeviceGroup windowsServerGrouping = list.Find(item => item.Id == (int)IdentityType.WINDOWS_OS_NEW);
 
             // True when the warranty group is present and the new Windows OS group is absent.
-            if (null != colledcuteBox && null == windowsServerGrouping)
+            if (null != warrantyGroup && null == windowsServerGrouping)
             {
                 return true;
             }
