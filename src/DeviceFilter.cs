@@ -83,9 +83,7 @@ namespace Torritix.Services.Ph.Ome.DeviceFiltering
 
                 // Distinct comes before sorting, so each Type appears once in ordinal order; a
                 // null Type is kept as one entry.
-                var distinctTypes = types.Distinct().ToList().OrderBy(str => str).ToList();
-
-                return distinctTypes;
+                return types.Distinct().OrderBy(str => str).ToList();
             }
         }
 
@@ -121,7 +119,7 @@ namespace Torritix.Services.Ph.Ome.DeviceFiltering
             string deviceModel = GetSupportedDeviceModelForAsset(alert.OS, alert.Model, alert.isIDrac, alert.DeviceType);
             if (!string.IsNullOrEmpty(deviceModel) && !string.IsNullOrWhiteSpace(alert.EnterpriseOID))
             {
-                device = myDeviceFilters.Find(test => test.EventSource.Equals(alert.EnterpriseOID.ToString(), StringComparison.CurrentCultureIgnoreCase));
+                device = myDeviceFilters.Find(test => test.EventSource.Equals(alert.EnterpriseOID, StringComparison.CurrentCultureIgnoreCase));
             }
 
             return device;
@@ -268,10 +266,8 @@ namespace Torritix.Services.Ph.Ome.DeviceFiltering
 
         public List<DevicesDevice> GetDiagnosticsForEventSource(string source)
         {
-            List<DevicesDevice> filters = myDeviceFilters.FindAll(
+            return myDeviceFilters.FindAll(
                 test => test.EventSource.Equals(source, StringComparison.CurrentCultureIgnoreCase));
-
-            return filters;
         }
 
         public DevicesDevice GetDiagnosticForEventSourceAndModel(string source, string model)
